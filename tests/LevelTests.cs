@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using Invector;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class LevelTests
+{
+	StringWriter ads = new StringWriter();
+	GameControllerMain controller;
+	Animator enemy;
+	Transform body;
+
+	public LevelTests()
+	{
+		Console.SetOut(ads);
+		Level.Build("3");
+		controller = Level.Controller;
+		enemy = Level.Enemy.GetComponent<Animator>();
+		body = Level.Enemy.transform;
+	}
+
+	void Contact()
+	{
+		Engine.Frame(0.02f);
+		Level.Contact();
+	}
+
+	[Fact]
+	public void EnemyFallsToTheFloorAndPunchesFromNineToTenUnits()
+	{
+		body.position = new Vector3(0, 3, 9);
+		Engine.Frame(0.1f);
+		Assert.Equal("(0.00, 1.80, 9.00)", body.position.ToString());
+		Level.Play(1);
+		Assert.Equal("(0.00, 0.00, 9.00)", body.position.ToString());
+		Assert.True(enemy.GetBool("Punch"));
+	}
+
+	[Fact]
+	public void EnemyChasesThePlayerFartherThanTenUnits()
+	{
+		body.position = new Vector3(30, 0, 0);
+		Engine.Frame(0.1f);
+		Assert.Equal("(30.00, 0.00, 0.40)", body.position.ToString());
+		// Turned halfway to the player (RotationDamping 5), it moves 0.4 (Speed 4) that way.
+		Engine.Frame(0.1f);
+		Assert.Equal("(29.72, 0.00, 0.68)", body.position.ToString());
+		Assert.False(enemy.GetBool("Punch"));
+	}
+
+	[Fact]
+	public void ContactsHitOnlyWhilePlayerHitIsOneAndTheThirdKills()
+	{
+		Contact();
+		Assert.False(enemy.GetBool("GetHit"));
+		PlayerPrefs.SetInt("PlayerHit", 1);
+		Contact();
+		Assert.True(enemy.GetBool("GetHit"));
+		Level.Play(0.2f);
+		Assert.False(enemy.GetBool("GetHit") || enemy.GetBool("Dead"));
+		for (int i = 0; i < 10; i++)
+			Contact();
+		var position = body.position;
+		Level.Play(1);
+		Assert.True(enemy.GetBool("Dead") && enemy.GetBool("GetHit"));
+		Assert.Equal(position, body.position);
+	}
+
+	[Fact]
+	public void LevelStartResetsTheCountersAndShowsTheTarget()
+	{
+		PlayerPrefs.SetInt("EnemiesCount", 5);
+		PlayerPrefs.SetInt("PlayersCarDestroys", 1);
+		controller.miniMap.SetActive(false);
+		Time.timeScale = 0;
+		Engine.Frame(0.1f);
+		Assert.Equal(0, PlayerPrefs.GetInt("PlayersCarDestroys"));
+		Assert.Equal("Target : 0/1", controller.TargetText.text);
+		Assert.True(controller.miniMap.activeSelf && Time.timeScale == 1);
+		Assert.Contains("CacheInterstitialNew", ads.ToString());
+		Assert.Same(Level.Player.GetComponent<vThirdPersonMotor>(), controller.PlayerHealth);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void LevelIsLostTwoSecondsAfterThePlayerDiesOrItsCarIsDestroyed(bool dies)
+	{
+		var cash = PlayerPrefs.GetInt("PlayerCash");
+		Engine.Frame(0.1f);
+		if (dies)
+			controller.PlayerHealth.currentHealth = 0;
+		else
+			PlayerPrefs.SetInt("PlayersCarDestroys", 1);
+		Level.Play(1.9f);
+		Assert.False(controller.LevelLoseGUI.activeSelf);
+		Level.Play(0.2f);
+		Assert.True(controller.LevelLoseGUI.activeSelf && !controller.miniMap.activeSelf && Time.timeScale == 0);
+		Assert.True(controller.BGMusic.clip == controller.levelFailCLip && controller.BGMusic.isPlaying && controller.BGMusic.loop);
+		Assert.Equal(cash, PlayerPrefs.GetInt("PlayerCash"));
+		Assert.Contains("ShowAdsMainMenu", ads.ToString());
+	}
+
+	[Fact]
+	public void PauseFreezesAndResumeUndoes()
+	{
+		Engine.Frame(0.1f);
+		controller.PauseMenu();
+		Assert.True(Time.timeScale == 0 && AudioListener.pause && !controller.miniMap.activeSelf && controller.PauseGUI.activeSelf);
+		controller.Resume();
+		Assert.True(Time.timeScale == 1 && !AudioListener.pause && controller.miniMap.activeSelf && !controller.PauseGUI.activeSelf);
+	}
+
+	void Loads(Action button, string scene, string ad)
+	{
+		var level = SceneManager.GetActiveScene().name;
+		button();
+		Assert.True(controller.loadingImage.activeSelf && controller.LoadingText.activeSelf);
+		Level.Play(3.9f);
+		Assert.Equal(level, SceneManager.GetActiveScene().name);
+		Level.Play(0.2f);
+		Assert.Equal(scene, SceneManager.GetActiveScene().name);
+		Assert.Null(GameObject.FindGameObjectWithTag("Player"));
+		Assert.Contains(ad, ads.ToString());
+	}
+
+	[Fact]
+	public void MenuAndNoShowAndHideTheExitDialogAndYesLoadsTheMainMenu()
+	{
+		Engine.Frame(0.1f);
+		controller.miniMap.SetActive(false);
+		controller.Menu();
+		Assert.True(controller.ExitGUI.activeSelf && controller.miniMap.activeSelf);
+		controller.No();
+		Assert.False(controller.ExitGUI.activeSelf);
+		Loads(controller.Yes, "MainMenu", "ShowAdsMainMenu");
+	}
+
+	[Fact]
+	public void RestartReloadsTheLevel()
+	{
+		Engine.Frame(0.1f);
+		Loads(controller.Restart, "3", "ShowVideoAdsAchievementWithDelay");
+	}
+
+	[Fact]
+	public void NextLoadsTheLevelAndStoresItsRequestButTheLastGoesToTheMenu()
+	{
+		Engine.Frame(0.1f);
+		Loads(() => controller.Next(4), "4", "ShowAdsMainMenu");
+		Assert.Equal(3, PlayerPrefs.GetInt("LevelRequested"));
+		Level.Build("10");
+		Engine.Frame(0.1f);
+		Loads(() => controller.Next(4), "MainMenu", "ShowAdsMainMenu");
+	}
+}
