@@ -124,6 +124,7 @@ public class EnemyAI : MonoBehaviour
 		
 		if(DeadCount >= DeadSTate)
 		{
+		 if(!IsDead) PlayerPrefs.SetInt("EnemiesCount" , PlayerPrefs.GetInt("EnemiesCount") + 1);
 		 IsDead = true;
 		 MyAnimator.SetBool("Dead" , true);
 		}

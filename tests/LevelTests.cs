@@ -51,8 +51,9 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void ContactsHitOnlyWhilePlayerHitIsOneAndTheThirdKills()
+	public void ContactsHitOnlyWhilePlayerHitIsOneAndTheThirdKillsAndWinsTheLevel()
 	{
+		var cash = PlayerPrefs.GetInt("PlayerCash");
 		Contact();
 		Assert.False(enemy.GetBool("GetHit"));
 		PlayerPrefs.SetInt("PlayerHit", 1);
@@ -66,6 +67,11 @@ public class LevelTests
 		Level.Play(1);
 		Assert.True(enemy.GetBool("Dead") && enemy.GetBool("GetHit"));
 		Assert.Equal(position, body.position);
+		Assert.Equal("Target : 1/1", controller.TargetText.text);
+		Level.Play(1);
+		Assert.True(controller.LevelCompleteGUI.activeSelf && !controller.miniMap.activeSelf && Time.timeScale == 0);
+		Assert.True(controller.BGMusic.clip == controller.LevelCompleteClip && controller.BGMusic.isPlaying && controller.BGMusic.loop);
+		Assert.Equal(cash + 200, PlayerPrefs.GetInt("PlayerCash"));
 	}
 
 	[Fact]
