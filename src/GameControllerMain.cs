@@ -171,6 +171,7 @@ public class GameControllerMain : MonoBehaviour {
 		Map.SetActive(false);
 		loadingImage.SetActive(true);
 		LoadingText.SetActive(true);
+		Time.timeScale = 1f;
 		Invoke("WaitForRestart" , 4);	
 	}
 	
@@ -201,6 +202,7 @@ public class GameControllerMain : MonoBehaviour {
 		NextLeveltoLoad = NextLevel;
 		loadingImage.SetActive(true);
 		LoadingText.SetActive(true);
+		Time.timeScale = 1f;
 		Invoke("WaitForNext" , 4);
 	}
 	
@@ -218,6 +220,7 @@ public class GameControllerMain : MonoBehaviour {
 		Map.SetActive(false);
 		loadingImage.SetActive(true);
 		LoadingText.SetActive(true);
+		Time.timeScale = 1f;
 		Invoke("WaitForMenu" , 4);
 	}
 	

@@ -8,15 +8,15 @@ using Xunit;
 public class LevelTests
 {
 	StringWriter ads = new StringWriter();
-	GameControllerMain controller;
+	GameControllerMain controller => Level.Controller;
 	Animator enemy;
 	Transform body;
 
 	public LevelTests()
 	{
 		Console.SetOut(ads);
+		Time.timeScale = 1;
 		Level.Build("3");
-		controller = Level.Controller;
 		enemy = Level.Enemy.GetComponent<Animator>();
 		body = Level.Enemy.transform;
 	}
@@ -68,7 +68,7 @@ public class LevelTests
 		Assert.True(enemy.GetBool("Dead") && enemy.GetBool("GetHit"));
 		Assert.Equal(position, body.position);
 		Assert.Equal("Target : 1/1", controller.TargetText.text);
-		Level.Play(1);
+		Level.Play(1.1f);
 		Assert.True(controller.LevelCompleteGUI.activeSelf && !controller.miniMap.activeSelf && Time.timeScale == 0);
 		Assert.True(controller.BGMusic.clip == controller.LevelCompleteClip && controller.BGMusic.isPlaying && controller.BGMusic.loop);
 		Assert.Equal(cash + 200, PlayerPrefs.GetInt("PlayerCash"));
@@ -102,7 +102,7 @@ public class LevelTests
 			PlayerPrefs.SetInt("PlayersCarDestroys", 1);
 		Level.Play(1.9f);
 		Assert.False(controller.LevelLoseGUI.activeSelf);
-		Level.Play(0.2f);
+		Level.Play(0.3f);
 		Assert.True(controller.LevelLoseGUI.activeSelf && !controller.miniMap.activeSelf && Time.timeScale == 0);
 		Assert.True(controller.BGMusic.clip == controller.levelFailCLip && controller.BGMusic.isPlaying && controller.BGMusic.loop);
 		Assert.Equal(cash, PlayerPrefs.GetInt("PlayerCash"));
@@ -133,10 +133,10 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void MenuAndNoShowAndHideTheExitDialogAndYesLoadsTheMainMenu()
+	public void FromPauseMenuAndNoShowAndHideTheExitDialogAndYesLoadsTheMainMenu()
 	{
 		Engine.Frame(0.1f);
-		controller.miniMap.SetActive(false);
+		controller.PauseMenu();
 		controller.Menu();
 		Assert.True(controller.ExitGUI.activeSelf && controller.miniMap.activeSelf);
 		controller.No();
@@ -145,20 +145,25 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void RestartReloadsTheLevel()
+	public void RestartReloadsTheLevelFromTheLoseScreen()
 	{
 		Engine.Frame(0.1f);
+		controller.PlayerHealth.currentHealth = 0;
+		Level.Play(2.2f);
 		Loads(controller.Restart, "3", "ShowVideoAdsAchievementWithDelay");
 	}
 
 	[Fact]
-	public void NextLoadsTheLevelAndStoresItsRequestButTheLastGoesToTheMenu()
+	public void FromTheCompleteScreenNextLoadsTheLevelAndStoresItsRequestButTheLastGoesToTheMenu()
 	{
-		Engine.Frame(0.1f);
-		Loads(() => controller.Next(4), "4", "ShowAdsMainMenu");
+		foreach (var (level, next) in new[] { ("3", "4"), ("10", "MainMenu") })
+		{
+			Level.Build(level);
+			Engine.Frame(0.1f);
+			PlayerPrefs.SetInt("EnemiesCount", 1);
+			Level.Play(2.2f);
+			Loads(() => controller.Next(4), next, "ShowAdsMainMenu");
+		}
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelRequested"));
-		Level.Build("10");
-		Engine.Frame(0.1f);
-		Loads(() => controller.Next(4), "MainMenu", "ShowAdsMainMenu");
 	}
 }
