@@ -103,7 +103,7 @@ public class EnemyAI : MonoBehaviour
      if (other.gameObject.tag == "Player" && playerHits == 1)
 	 {
 		 
-		if(!IsDead)
+		if(!IsDead && !MyAnimator.GetBool("GetHit"))
 		{
 		MyAnimator.SetBool("GetHit" , true);
 		 

@@ -44,7 +44,6 @@ public class LevelTests
 		body.position = new Vector3(30, 0, 0);
 		Engine.Frame(0.1f);
 		Assert.Equal("(30.00, 0.00, 0.40)", body.position.ToString());
-		// Turned halfway to the player (RotationDamping 5), it moves 0.4 (Speed 4) that way.
 		Engine.Frame(0.1f);
 		Assert.Equal("(29.72, 0.00, 0.68)", body.position.ToString());
 		Assert.False(enemy.GetBool("Punch"));
@@ -58,10 +57,12 @@ public class LevelTests
 		Assert.False(enemy.GetBool("GetHit"));
 		PlayerPrefs.SetInt("PlayerHit", 1);
 		Contact();
+		Contact();
+		Contact();
 		Assert.True(enemy.GetBool("GetHit"));
 		Level.Play(0.2f);
 		Assert.False(enemy.GetBool("GetHit") || enemy.GetBool("Dead"));
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < 15; i++)
 			Contact();
 		var position = body.position;
 		Level.Play(1);
