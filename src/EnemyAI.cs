@@ -22,7 +22,7 @@ public class EnemyAI : MonoBehaviour
 	private Animator MyAnimator;
 	
 	private Vector3 MoveVector;
-	private int DeadSTate = 3;
+	private int DeadState = 3;
 	
 	private int playerHits;
 	private int DeadCount ;
@@ -115,14 +115,14 @@ public class EnemyAI : MonoBehaviour
     }
 	
 	/// <summary>
-	/// Runs 0.1 s after a hit. The third call reaches DeadSTate and the enemy dies; GetHit is then
+	/// Runs 0.1 s after a hit. The third call reaches DeadState and the enemy dies; GetHit is then
 	/// left on.
 	/// </summary>
 	void DisableGetHit()
 	{
 		DeadCount += 1;
 		
-		if(DeadCount >= DeadSTate)
+		if(DeadCount >= DeadState)
 		{
 		 if(!IsDead) PlayerPrefs.SetInt("EnemiesCount" , PlayerPrefs.GetInt("EnemiesCount") + 1);
 		 IsDead = true;

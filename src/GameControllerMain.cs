@@ -15,7 +15,7 @@ public class GameControllerMain : MonoBehaviour {
 	public int TotalEnemies;
 	
 	bool IsGameOver;
-	bool isGameColpleted;
+	bool isGameCompleted;
 	int PlayerCarsStatus;
 	
 	public vThirdPersonMotor PlayerHealth;
@@ -79,7 +79,7 @@ public class GameControllerMain : MonoBehaviour {
 		
 		//Level Complete
 		{
-		if(EnemiesCount == TotalEnemies && !isGameColpleted)
+		if(EnemiesCount == TotalEnemies && !isGameCompleted)
 		{
 			Wait2();
 		}
@@ -89,7 +89,7 @@ public class GameControllerMain : MonoBehaviour {
 	
 	void Wait2()
 	{
-		isGameColpleted = true;
+		isGameCompleted = true;
 		
 		Invoke("LevelComplete" , 2);
 	}
