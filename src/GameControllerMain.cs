@@ -66,14 +66,14 @@ public class GameControllerMain : MonoBehaviour {
 		// the condition stays true.
 		if (PlayerHealth.currentHealth <= 0 && !IsGameOver)
 			{
-				Wait();
+				WaitToLose();
 			}
 		
 		// Level lose as player cars are destroyed
 		{
 		if(PlayerCarsStatus == 1 && !IsGameOver)
 			{
-			Wait();
+			WaitToLose();
 			}
 		}
 		
@@ -81,19 +81,19 @@ public class GameControllerMain : MonoBehaviour {
 		{
 		if(EnemiesCount == TotalEnemies && !isGameCompleted)
 		{
-			Wait2();
+			WaitToComplete();
 		}
 		}
 		
 	}
 	
-	void Wait2()
+	void WaitToComplete()
 	{
 		isGameCompleted = true;
 		
 		Invoke("LevelComplete" , 2);
 	}
-	void Wait()
+	void WaitToLose()
 	{
 		IsGameOver = true;
 		Invoke("LevelLose", 2);
