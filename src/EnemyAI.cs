@@ -124,7 +124,7 @@ public class EnemyAI : MonoBehaviour
 		
 		if(DeadCount >= DeadState)
 		{
-		 if(!IsDead) PlayerPrefs.SetInt("EnemiesCount" , PlayerPrefs.GetInt("EnemiesCount") + 1);
+		 PlayerPrefs.SetInt("EnemiesCount" , PlayerPrefs.GetInt("EnemiesCount") + 1);
 		 IsDead = true;
 		 MyAnimator.SetBool("Dead" , true);
 		}
